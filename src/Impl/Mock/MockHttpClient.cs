@@ -63,5 +63,10 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.Impl.Mock
             return null;
 
         }
+
+        public override IResponse CreateResponse()
+        {
+            return new MockHttpResponse(null);
+        }
     }
 }

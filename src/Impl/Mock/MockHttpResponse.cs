@@ -125,5 +125,9 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.Impl.Mock
             return null;
         }
 
+        public override void consume()
+        {
+            //Nothing to release: the mock holds no connection
+        }
     }
 }

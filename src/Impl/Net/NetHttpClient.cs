@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Net;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 
@@ -97,6 +98,48 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.Impl.Net
             }
         }
 
+        /// <summary>
+        /// Puts the request's headers on the web request: Content-Type through its property, which
+        /// the framework refuses as a plain header, every other one through Headers.
+        /// </summary>
+        private void AddHeaders(HttpWebRequest webRequest, IRequest req)
+        {
+            RobDefaultRequest defaultRequest = req as RobDefaultRequest;
+            if (defaultRequest == null)
+            {
+                return;
+            }
+            foreach (KeyValuePair<string, string> header in defaultRequest.GetHeaders())
+            {
+                if (header.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
+                {
+                    webRequest.ContentType = header.Value;
+                }
+                else
+                {
+                    webRequest.Headers[header.Key] = header.Value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The copy runs in 1024-byte chunks without a ContentLength, so HttpWebRequest buffers the
+        /// whole body before sending. The caller's stream is closed here.
+        /// </summary>
+        private void WriteStream(HttpWebRequest webRequest, Stream requestStream)
+        {
+            Stream output = webRequest.GetRequestStream();
+            byte[] buffer = new byte[1024];
+            int totalBytesRead = 0, bytesRead = 0;
+            while ((bytesRead = requestStream.Read(buffer, 0, buffer.Length)) != 0)
+            {
+                output.Write(buffer, 0, bytesRead);
+                totalBytesRead += bytesRead;
+            }
+            output.Close();
+            requestStream.Close();
+        }
+
         public override IResponse DoGet(String strUrl)
         {
             try
@@ -123,6 +166,7 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.Impl.Net
             try
             {
                 HttpWebRequest webRequest = GetWebRequest(GetAbsoluteURL(req.GetURI()), "PUT");
+                AddHeaders(webRequest, req);
 
                 /**** POST BODY ****/
                 Encoding encoding = Encoding.UTF8;
@@ -162,19 +206,7 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.Impl.Net
                 }
                 else if (req.GetEntity() is Stream)
                 {
-                    // The copy runs in 1024-byte chunks without a ContentLength, so HttpWebRequest
-                    // buffers the whole body before sending. The caller's stream is closed here.
-                    Stream requestStream = (Stream)req.GetEntity();
-                    Stream output = webRequest.GetRequestStream();
-                    byte[] buffer = new byte[1024];
-                    int totalBytesRead = 0, bytesRead = 0;
-                    while ((bytesRead = requestStream.Read(buffer, 0, buffer.Length)) != 0)
-                    {
-                        output.Write(buffer, 0, bytesRead);
-                        totalBytesRead += bytesRead;
-                    }
-                    output.Close();
-                    requestStream.Close();
+                    WriteStream(webRequest, (Stream)req.GetEntity());
                 }
                 HttpWebResponse webResponse = GetResponseWithExceptionAsStatus(webRequest);
                 return new NetHttpResponse(webResponse);
@@ -194,11 +226,12 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.Impl.Net
             try
             {                
                 HttpWebRequest webRequest = GetWebRequest(GetAbsoluteURL(req.GetURI()), "POST");                
+                AddHeaders(webRequest, req);
 
                 /**** POST BODY ****/
                 Encoding encoding = Encoding.UTF8;
-                // POST takes only form collections and strings. A Stream entity or an empty string
-                // is sent with no body.
+                // POST takes form collections, strings and streams. An empty string is sent with no
+                // body.
                 if (req.GetEntity() is NameValueCollection)
                 {
                     String postData = ToFormData(req.GetEntity() as NameValueCollection);
@@ -224,6 +257,10 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.Impl.Net
                         postStream.Write(buffer, 0, buffer.Length);
                         postStream.Close();
                     }
+                }
+                else if (req.GetEntity() is Stream)
+                {
+                    WriteStream(webRequest, (Stream)req.GetEntity());
                 }
 
                 HttpWebResponse webResponse = GetResponseWithExceptionAsStatus(webRequest);
@@ -294,6 +331,11 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.Impl.Net
             {                
                 throw new HttpClientException(ex.Message);
             }
+        }
+
+        public override IResponse CreateResponse()
+        {
+            return new NetHttpResponse(null);
         }
     }
 }
