@@ -16,7 +16,7 @@ namespace RobHttpLib.Tests
         private readonly BasicServer basic;
         private readonly DigestServer digest;
         private readonly NegotiateServer negotiate;
-        private readonly NetworkCredential credential = new NetworkCredential("Default User", "robotics");
+        private readonly NetworkCredential credential = new NetworkCredential("operator", "secret");
 
         public AuthenticationTests(BasicServer basic, DigestServer digest, NegotiateServer negotiate)
         {
@@ -51,10 +51,10 @@ namespace RobHttpLib.Tests
         public void NetHttpClientSendsFactoryCredentials()
         {
             NetHttpClientFactory factory = new NetHttpClientFactory();
-            IResponse accepted = factory.CreateHttpClient("127.0.0.1", basic.Port, Base64("Default User"), Base64("robotics")).DoGet("list1.xhtml");
+            IResponse accepted = factory.CreateHttpClient("127.0.0.1", basic.Port, Base64("operator"), Base64("secret")).DoGet("list1.xhtml");
             Assert.Equal(200, accepted.GetStatus().GetCode());
             accepted.consume();
-            IResponse refused = factory.CreateHttpClient("127.0.0.1", basic.Port, Base64("Default User"), Base64("wrong")).DoGet("list1.xhtml");
+            IResponse refused = factory.CreateHttpClient("127.0.0.1", basic.Port, Base64("operator"), Base64("wrong")).DoGet("list1.xhtml");
             Assert.Equal(401, refused.GetStatus().GetCode());
             refused.consume();
         }

@@ -137,13 +137,13 @@ namespace RobHttpLib.Tests
         [Fact]
         public void FactoriesDecodeBase64Credentials()
         {
-            string user = Convert.ToBase64String(Encoding.UTF8.GetBytes("Default User"));
-            string password = Convert.ToBase64String(Encoding.UTF8.GetBytes("robotics"));
+            string user = Convert.ToBase64String(Encoding.UTF8.GetBytes("operator"));
+            string password = Convert.ToBase64String(Encoding.UTF8.GetBytes("secret"));
             foreach (HttpClientFactory factory in new HttpClientFactory[] { new MockHttpClientFactory(), new NetHttpClientFactory() })
             {
                 IHttpClient made = factory.CreateHttpClient("localhost", 80, user, password);
-                Assert.Equal("Default User", made.GetUserName());
-                Assert.Equal("robotics", made.GetPassword());
+                Assert.Equal("operator", made.GetUserName());
+                Assert.Equal("secret", made.GetPassword());
                 Assert.Throws<FormatException>(() => factory.CreateHttpClient("localhost", 80, "user@robot", password));
             }
         }

@@ -43,21 +43,21 @@ namespace RobHttpLib.Tests
 
     public class BasicServer : Server
     {
-        public BasicServer() : base("Default User", "robotics", "Basic")
+        public BasicServer() : base("operator", "secret", "Basic")
         {
         }
     }
 
     public class DigestServer : Server
     {
-        public DigestServer() : base("Default User", "robotics", "Digest")
+        public DigestServer() : base("operator", "secret", "Digest")
         {
         }
     }
 
     public class NegotiateServer : Server
     {
-        public NegotiateServer() : base("Default User", "robotics", "Negotiate")
+        public NegotiateServer() : base("operator", "secret", "Negotiate")
         {
         }
     }
