@@ -44,6 +44,7 @@ namespace RobHttpLib.Tests
             Assert.Equal("auto", rob1.GetResourceProperty("mode").Value);
             Assert.Equal("links.xhtml", rob1.Self.Href);
             Assert.Equal("form.xhtml", rob1.GetLink("speed").Href);
+            Assert.Equal("track", state.GetResource("rob2").GetResourceProperty("type").Value);
         }
 
         [Fact]
@@ -63,6 +64,8 @@ namespace RobHttpLib.Tests
             // name, on, off and mode: the hidden field is left out and the submit input dropped.
             Assert.Equal(4, form.GetFormFields().Count);
             Assert.Equal(FormFieldType.FILE, state.GetForm("put").GetFileFormField().FieldType);
+            form.AddFormField(new InputFormField("name") { ClassName = "spare" });
+            Assert.Same(form.GetFormFields("name")[1], Assert.Single(form.GetFormFieldsWithClass("spare")));
         }
 
         [Fact]
@@ -113,6 +116,7 @@ namespace RobHttpLib.Tests
             SelectFormField mode = new SelectFormField("mode");
             mode.AddOption(new SelectFormField.Option("auto", true));
             mode.AddOption(new SelectFormField.Option("manual"));
+            mode.AddOption(new SelectFormField.Option(null));
             Assert.Throws<SelectFormField.InvalidOptionException>(() => mode.SetSelectedOption("fast"));
             mode.SetSelectedOption("manual");
             Assert.Equal("manual", mode.GetSelectedOption());

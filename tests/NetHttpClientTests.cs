@@ -1,5 +1,8 @@
+using System;
 using System.IO;
+using System.Net;
 using System.Text;
+using System.Threading.Tasks;
 using RobHttpLib.DRAVEVIO.Robotics.Client;
 using RobHttpLib.DRAVEVIO.Robotics.Client.State.Xhtml;
 using Xunit;
@@ -46,6 +49,9 @@ namespace RobHttpLib.Tests
         {
             Expect(201, client.DoPut(client.CreateRequest("put/string", "speed=10 \u00e9")));
             Assert.Equal("speed=10 \u00e9", Body("put/string"));
+            string euros = new string('\u20ac', 1000);
+            Expect(201, client.DoPut(client.CreateRequest("put/long", euros)));
+            Assert.Equal(euros, Body("put/long"));
             Expect(201, client.DoPut(client.CreateRequest("put/stream", new MemoryStream(Encoding.UTF8.GetBytes("from a stream")))));
             Assert.Equal("from a stream", Body("put/stream"));
             IRequest pairs = client.CreateRequest("put/pairs");
@@ -65,9 +71,37 @@ namespace RobHttpLib.Tests
         public void PutWithContentTypeHeaderCanBecomeApplicationState()
         {
             IRequest request = client.CreateRequest("put/page.xhtml", File.OpenRead("links.xhtml"));
-            request.AddHeader("Content-Type", "application/xhtml+xml");
+            request.AddHeader("Content-Type", "application/xhtml+xml; charset=utf-8");
             Expect(201, client.DoPut(request));
             Assert.Equal("Controller", client.DoGet("put/page.xhtml").GetApplicationState().Title);
+        }
+
+        [Fact]
+        public void ChunkedPageWithoutContentLengthBecomesApplicationState()
+        {
+            HttpListener listener = new HttpListener();
+            int port = Server.FreePort();
+            listener.Prefixes.Add(String.Format("http://127.0.0.1:{0}/", port));
+            listener.Start();
+            Task.Run(() =>
+            {
+                HttpListenerResponse response = listener.GetContext().Response;
+                response.ContentType = "application/xhtml+xml";
+                response.SendChunked = true;
+                byte[] page = File.ReadAllBytes("links.xhtml");
+                response.OutputStream.Write(page, 0, page.Length);
+                response.Close();
+            });
+            try
+            {
+                IResponse chunked = new NetHttpClientFactory().CreateHttpClient("127.0.0.1", port).DoGet("links.xhtml");
+                Assert.Equal("", chunked.GetHeader("Content-Length"));
+                Assert.Equal("Controller", chunked.GetApplicationState().Title);
+            }
+            finally
+            {
+                listener.Close();
+            }
         }
 
         [Fact]

@@ -34,9 +34,9 @@ namespace CalbeTia
                 // The cnonce falls in 123400 to 1123398: the random value modulo 876599 is 0 to
                 // 876598, then 123400 is added.
                 int cnonce = 123400 + (int)(BitConverter.ToUInt32(rndBytes, 0) % (999999 - 123400)); // Calculate this once
-                // The counter is sent as 000000 because the format pads zero to six digits. It is
-                // used both in the response hash and in the header, so the two always agree.
-                int nc = 0; // '00000001' - Client must maintains this for every open request.
+                // The counter is sent as eight hex digits, 00000001 for this first use of the nonce.
+                // It is used both in the response hash and in the header, so the two always agree.
+                int nc = 1; // '00000001' - Client must maintains this for every open request.
                 string method = m_method;
                 string qop = null;
 
@@ -101,7 +101,7 @@ namespace CalbeTia
                         throw new NotSupportedException("entity-body");
                     }
 
-                    HA2 = string.Format("{0}:{1}:{2}", method, m_authenticateParams.RequestUri, GetHash(m_authenticateParams["entity-body"]));
+                    HA2 = string.Format("{0}:{1}:{2}", method, m_authenticateParams.RequestUri.PathAndQuery, GetHash(m_authenticateParams["entity-body"]));
                 }
                 else if (qop == null || qop == "auth")
                 {
@@ -121,7 +121,7 @@ namespace CalbeTia
                 // nonce is used.
                 if (qop != null && (qop == "auth" || qop == "auth-int"))
                 {
-                    response = GetHash(string.Format("{0}:{1}:{2:000000}:{3}:{4}:{5}", HA1hash, m_authenticateParams["nonce"], nc, cnonce, qop, HA2Hash));
+                    response = GetHash(string.Format("{0}:{1}:{2:x8}:{3}:{4}:{5}", HA1hash, m_authenticateParams["nonce"], nc, cnonce, qop, HA2Hash));
                 }
                 else
                 {
@@ -131,9 +131,11 @@ namespace CalbeTia
                 // Construct Auth header
                 // 'Authorization: Digest username="Mufasa", realm="testrealm@host.com", nonce="dcd98b7102dd2f0e8b11d0f600bfb0c093", uri="/dir/index.html", qop=auth, nc=00000001, cnonce="0a4f113b", response="6629fae49393a05397450978507c4ef1", opaque="5ccc069c403ebaf9f0171e9517f40e41"'
                 header = string.Format(
-                    "{0} username=\"{1}\", realm=\"{2}\", nonce=\"{3}\", algorithm={4}, uri=\"{5}\"{6}, nc={7:000000}, cnonce=\"{8}\", response=\"{9}\"",
-                    m_authenticateParams.AthenticateType, credential.UserName, m_authenticateParams["realm"], m_authenticateParams["nonce"], m_authenticateParams["algorithm"], 
-                    m_authenticateParams.RequestUri.PathAndQuery, qop != null? string.Format(", qop={0}", qop) : "", nc, cnonce, response);
+                    "{0} username=\"{1}\", realm=\"{2}\", nonce=\"{3}\", algorithm={4}, uri=\"{5}\"{6}, nc={7:x8}, cnonce=\"{8}\", response=\"{9}\"{10}",
+                    m_authenticateParams.AthenticateType, credential.UserName, m_authenticateParams["realm"], m_authenticateParams["nonce"],
+                    m_authenticateParams.ContainsParam("algorithm") ? m_authenticateParams["algorithm"] : "MD5", // MD5 when the challenge names none
+                    m_authenticateParams.RequestUri.PathAndQuery, qop != null? string.Format(", qop={0}", qop) : "", nc, cnonce, response,
+                    m_authenticateParams.ContainsParam("opaque") ? string.Format(", opaque=\"{0}\"", m_authenticateParams["opaque"]) : "");
                 return true;
             }
 
@@ -239,6 +241,8 @@ namespace CalbeTia
                 }
 
                 string authenticateHeader = ex.Response.Headers["WWW-Authenticate"];
+                // The challenge is read; closing it frees its connection for the retry.
+                ex.Response.Close();
 
                 if (string.IsNullOrEmpty(authenticateHeader))
                 {
@@ -324,7 +328,8 @@ namespace CalbeTia
             }
             
             // extact the first auth param which contatis the auth type e.g. Digest realm="testrealm@host.com" in Digest realm="testrealm@host.com"
-            string[] tmp = authenticateParamsHeadersArray[0].Split('=');
+            // Only the first '=' splits, so a value that holds '=', such as a padded nonce, stays whole.
+            string[] tmp = authenticateParamsHeadersArray[0].Split(new char[] { '=' }, 2);
             // The first piece must read "Scheme key=value"; a header holding only a scheme makes
             // tmp2[1] throw IndexOutOfRangeException.
             string[] tmp2 = tmp[0].Split(' ');

@@ -124,10 +124,10 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.Impl
 
 
             String responseLength = GetHeader("Content-Length");
-            long length;
-            // A missing Content-Length header fails here too, since TryParse fails on null;
-            // chunked replies are rejected.
-            if (!long.TryParse(responseLength, out length))
+            long length = -1;
+            // A missing Content-Length header, as in chunked replies, is not checked here; an empty
+            // body is refused below.
+            if (!String.IsNullOrEmpty(responseLength) && !long.TryParse(responseLength, out length))
             {
                 throw new HttpClientException(String.Format("Invalid Content-Length {0} Cannot create Application State. ",
                     responseLength));
@@ -140,9 +140,9 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.Impl
 
             String contentType = GetHeader("Content-Type");
 
-            // Only an exact match, ignoring case, is accepted; a parameter such as ";
-            // charset=utf-8" is rejected.
-            if (contentType == null || !contentType.Equals("application/xhtml+xml", StringComparison.InvariantCultureIgnoreCase))
+            // The media type must match, ignoring case; a parameter such as "; charset=utf-8" is
+            // allowed.
+            if (contentType == null || !contentType.Split(';')[0].Trim().Equals("application/xhtml+xml", StringComparison.InvariantCultureIgnoreCase))
             {
                 throw new HttpClientException(String.Format(
                     "Invalid Content-Type {0} Cannot create Application State."

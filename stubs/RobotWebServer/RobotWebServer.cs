@@ -27,6 +27,7 @@ namespace Stubs
         private readonly string password;
         private readonly string scheme;
         private readonly string nonce = Guid.NewGuid().ToString("N");
+        private readonly string opaque = Guid.NewGuid().ToString("N");
 
         /// <summary>
         /// Bodies sent by PUT and POST, keyed by URL path, with the Content-Type they came with.
@@ -107,7 +108,7 @@ namespace Stubs
             {
                 status = 401;
                 response.AddHeader("WWW-Authenticate", scheme == "Digest"
-                    ? String.Format("Digest realm=\"{0}\", qop=\"auth\", nonce=\"{1}\", algorithm=\"MD5\"", Realm, nonce)
+                    ? String.Format("Digest realm=\"{0}\", qop=\"auth\", nonce=\"{1}\", opaque=\"{2}\"", Realm, nonce, opaque)
                     : String.Format("{0} realm=\"{1}\"", scheme, Realm));
             }
             else if (request.HttpMethod == "GET" || request.HttpMethod == "HEAD")
@@ -173,7 +174,8 @@ namespace Stubs
 
         /// <summary>
         /// Digest recomputes the client's response (RFC 2617, MD5, with or without qop) from the
-        /// fields it sent and this server's own user, realm, nonce and password.
+        /// fields it sent and this server's own user, realm, nonce and password; the client must
+        /// return the opaque value and, with a qop, send nc as eight hex digits.
         /// </summary>
         private bool IsAuthenticated(HttpListenerRequest request)
         {
@@ -200,7 +202,8 @@ namespace Stubs
             string expected = fields.ContainsKey("qop")
                 ? Md5(String.Join(":", ha1, nonce, Field(fields, "nc"), Field(fields, "cnonce"), fields["qop"], ha2))
                 : Md5(String.Join(":", ha1, nonce, ha2));
-            return Field(fields, "username") == user && Field(fields, "nonce") == nonce && Field(fields, "response") == expected;
+            return Field(fields, "username") == user && Field(fields, "nonce") == nonce && Field(fields, "opaque") == opaque
+                && (!fields.ContainsKey("qop") || Regex.IsMatch(Field(fields, "nc"), "^[0-9a-f]{8}$")) && Field(fields, "response") == expected;
         }
 
         private static string Field(Dictionary<string, string> fields, string name)

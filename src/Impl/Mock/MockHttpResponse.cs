@@ -16,6 +16,9 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.Impl.Mock
         private Boolean returnInvalidContentLength = false;
         public MockHttpResponse(String filename)
         {
+            // A leading slash is dropped here, so every call reads a path like /a.xml as a.xml.
+            if (filename != null && filename.StartsWith("/"))
+                filename = filename.Substring(1);
             this.filename = filename;
         }
 
@@ -70,6 +73,7 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.Impl.Mock
             {
                 bldr.Append(strLine);
             }
+            reader.Close();
             return bldr.ToString();
         }
 

@@ -60,11 +60,14 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.Impl.Net
             if (responseStream != null && responseStream.CanRead)
             {
                 // The body is always decoded as UTF-8, whatever charset the Content-Type names.
+                // The decoder keeps a character split across two reads until its last bytes come.
                 byte[] buffer = new byte[1024];
+                Decoder decoder = Encoding.UTF8.GetDecoder();
+                char[] chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
                 int readBytes = 0;
                 while ((readBytes = responseStream.Read(buffer, 0, buffer.Length)) != 0)
                 {
-                    sb.Append(Encoding.UTF8.GetString(buffer, 0, readBytes));
+                    sb.Append(chars, 0, decoder.GetChars(buffer, 0, readBytes, chars, 0));
                 }
                 responseStream.Close();
             }

@@ -184,9 +184,9 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.State.Parser
                 {
                     type = elt.Attributes["type"].Value;
                 }
-                // These comparisons are case-sensitive, unlike the checkbox and text checks below,
-                // so "Submit" passes through to the InputFormField path.
-                if (type == null || type.Equals("submit") || type.Equals("button")) return null;
+                // Like the checkbox and text checks below, these comparisons ignore case.
+                if (type == null || type.Equals("submit", StringComparison.InvariantCultureIgnoreCase)
+                    || type.Equals("button", StringComparison.InvariantCultureIgnoreCase)) return null;
 
                 string value = null;
                 if (elt.Attributes["value"] != null)
@@ -262,11 +262,12 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.State.Parser
                 // As with checked, the presence of multiple is what counts, not its value.
                 selectField.Multiple = multipleStr != null;
 
-                // Every child node is treated as an option, including whitespace text nodes. Their
-                // Attributes collection is null, so such a child throws here.
+                // Every child element is treated as an option; text and comment nodes between
+                // them have no attributes and are skipped.
                 XmlNodeList options = elt.ChildNodes;
                 foreach (XmlNode optionElement in options)
                 {
+                    if (optionElement.NodeType != XmlNodeType.Element) continue;
                     string value = null;
                     if (optionElement.Attributes["value"] != null)
                     {
@@ -332,9 +333,9 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.State.Parser
                     }
                     string value = span.InnerText;
 
-                    // A span without a class passes a null name, which throws in the dictionary
-                    // inside AddProperty.
-                    resource.AddProperty(spanName, value);
+                    // A span without a class names no property and is skipped, as in GetStatus.
+                    if (spanName != null)
+                        resource.AddProperty(spanName, value);
                 }
 
                 state.AddResource(resource);

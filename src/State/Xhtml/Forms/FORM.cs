@@ -195,7 +195,7 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.State.Xhtml.Forms
             {
                 InputFormField fileFormField = GetFileFormField () as InputFormField;
                 string file = fileFormField.Value;
-                if (File.Exists (file)) {
+                if (File.Exists (file) || Directory.Exists (file)) {
                     FileAttributes attr = File.GetAttributes (file);
                     // Directories exist on disk but cannot be streamed, so they are rejected
                     // before a stream is opened.

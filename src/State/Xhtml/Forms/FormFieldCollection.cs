@@ -154,9 +154,7 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.State.Xhtml.Forms
                 {
                     if (f.ClassName != null && f.ClassName.Equals(className))
                     {
-                        // The whole group is added once per matching field. For example, two
-                        // matching fields under one name put both fields in the result twice.
-                        fields.AddRange(formFieldsMap[formFieldKeys.Current]);
+                        fields.Add(f);
                     }
                 }
             }
@@ -270,14 +268,14 @@ namespace RobHttpLib.DRAVEVIO.Robotics.Client.State.Xhtml.Forms
         public void SetSelectedOption(string value)
         {
             // Throws InvalidOptionException for a value not offered. An option parsed without a
-            // value attribute has a null Value, and o.Value.Equals then throws.
+            // value attribute has a null Value, which is compared without throwing.
             if (!GetAvailableOptions().Contains(value))
             {
                 throw new InvalidOptionException(value + " not allowed");
             }
             foreach (Option o in options)
             {
-                if (o.Value.Equals(value))
+                if (String.Equals(o.Value, value))
                 {
                     o.SetSelected(true);
                 }
